@@ -178,4 +178,22 @@ namespace RevitControls
             Focusable = false;
         }
     }
+
+    /// <summary>
+    /// The ribbon: a header for each RibbonTab item showing its Title, the chosen tab's panels
+    /// below, and the Revit theme in its resources for every control inside it.
+    /// </summary>
+    public class RevitBar : TabControl
+    {
+        public RevitBar()
+        {
+            Resources.MergedDictionaries.Add(RibbonLook.Theme());
+            // A tab that is not a TabItem becomes its container's Content and gets no Header of
+            // its own, so the header reads the tab's Title through the content.
+            ItemContainerStyle = (Style)RibbonLook.Parse(@"
+<Style NS TargetType=""TabItem"">
+  <Setter Property=""Header"" Value=""{Binding Content.Title, RelativeSource={RelativeSource Self}}""/>
+</Style>");
+        }
+    }
 }
