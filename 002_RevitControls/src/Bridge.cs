@@ -195,7 +195,8 @@ public static class Bridge
         var source = Named(viewer, viewer.DependsOn);
         var doc = Doc(source);
         if (doc == null) return;
-        var views = Of<View3D>(doc).Where(v => !v.IsTemplate).ToList();
+        // Listed only when the fallbacks or the View name need it.
+        var views = Of<View3D>(doc).Where(v => !v.IsTemplate);
         var view = string.IsNullOrEmpty(viewer.View)
             ? Choice(source) as View3D ?? doc.ActiveView as View3D ?? views.FirstOrDefault()
             : views.FirstOrDefault(v => v.Name == viewer.View);

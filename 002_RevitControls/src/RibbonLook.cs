@@ -15,8 +15,16 @@ public static class RibbonLook
 
     internal static object Parse(string xaml) => XamlReader.Parse(xaml.Replace(" NS ", NS));
 
-    /// <summary>Items panel laying the items in one StackPanel of the given orientation.</summary>
-    public static ItemsPanelTemplate Row(Orientation orientation) => (ItemsPanelTemplate)Parse(
+    static ItemsPanelTemplate _across, _down;
+
+    /// <summary>
+    /// Items panel laying the items in one StackPanel of the given orientation, parsed once and
+    /// shared by every control, as ThemedMenu shares its templates.
+    /// </summary>
+    public static ItemsPanelTemplate Row(Orientation orientation) =>
+        orientation == Orientation.Horizontal ? _across ??= Stack(orientation) : _down ??= Stack(orientation);
+
+    static ItemsPanelTemplate Stack(Orientation orientation) => (ItemsPanelTemplate)Parse(
         $@"<ItemsPanelTemplate NS ><StackPanel Orientation=""{orientation}""/></ItemsPanelTemplate>");
 
     /// <summary>
