@@ -5,7 +5,7 @@ import assert from 'node:assert/strict';
 import { readFile } from 'node:fs/promises';
 import { chromium } from 'playwright-core';
 
-const folder = new URL('../../002_RevitControls/bin/Debug/net8.0-windows/viewer/', import.meta.url);
+const folder = new URL('../../RevitControls/bin/Debug/net8.0-windows/viewer/', import.meta.url);
 // A unit square in the XY plane, as two triangles' corners.
 const square = x => [x, 0, 0, x + 1, 0, 0, x + 1, 1, 0, x, 0, 0, x + 1, 1, 0, x, 1, 0];
 
