@@ -174,7 +174,7 @@ public class RevitGrid : FilterDataGrid.FilterDataGrid
     // means the press landed on empty space.
     bool IsEmptySpace(DependencyObject hit)
     {
-        for (var d = hit; d != null; d = Parent(d))
+        for (var d = hit; d != null; d = ParentOf(d))
         {
             if (d == this) return true;
             if (d is System.Windows.Controls.DataGridRow or System.Windows.Controls.Primitives.DataGridColumnHeader
@@ -190,7 +190,7 @@ public class RevitGrid : FilterDataGrid.FilterDataGrid
     /// VisualTreeHelper.GetParent throws for anything that is not a Visual or Visual3D, such as
     /// content elements, so those step up the logical tree instead.
     /// </summary>
-    static DependencyObject Parent(DependencyObject node) =>
+    static DependencyObject ParentOf(DependencyObject node) =>
         node is System.Windows.Media.Visual or System.Windows.Media.Media3D.Visual3D
             ? System.Windows.Media.VisualTreeHelper.GetParent(node)
             : System.Windows.LogicalTreeHelper.GetParent(node);
