@@ -135,7 +135,7 @@ public class RevitGrid : FilterDataGrid.FilterDataGrid
     public static readonly DependencyProperty FieldsProperty = DependencyProperty.Register(
         nameof(Fields), typeof(string), typeof(RevitGrid), new PropertyMetadata());
 
-    [System.ComponentModel.TypeConverter(typeof(PickerNameConverter))] public string DependsOn
+    [TypeConverter(typeof(PickerNameConverter))] public string DependsOn
     {
         get => (string)GetValue(DependsOnProperty);
         set => SetValue(DependsOnProperty, value);
@@ -177,7 +177,7 @@ public class RevitGrid : FilterDataGrid.FilterDataGrid
         for (var d = hit; d != null; d = ParentOf(d))
         {
             if (d == this) return true;
-            if (d is System.Windows.Controls.DataGridRow or System.Windows.Controls.Primitives.DataGridColumnHeader
+            if (d is DataGridRow or System.Windows.Controls.Primitives.DataGridColumnHeader
                 or System.Windows.Controls.Primitives.DataGridRowHeader or System.Windows.Controls.Primitives.ScrollBar
                 or System.Windows.Controls.Primitives.ButtonBase or System.Windows.Controls.Primitives.Thumb) return false;
         }
@@ -193,7 +193,7 @@ public class RevitGrid : FilterDataGrid.FilterDataGrid
     static DependencyObject ParentOf(DependencyObject node) =>
         node is System.Windows.Media.Visual or System.Windows.Media.Media3D.Visual3D
             ? System.Windows.Media.VisualTreeHelper.GetParent(node)
-            : System.Windows.LogicalTreeHelper.GetParent(node);
+            : LogicalTreeHelper.GetParent(node);
 }
 
 /// <summary>WebView2-based 3D viewer.</summary>
@@ -210,14 +210,14 @@ public class Viewer3D : Microsoft.Web.WebView2.Wpf.WebView2
     public static readonly DependencyProperty FlyToHighlightProperty = DependencyProperty.Register(
         nameof(FlyToHighlight), typeof(bool), typeof(Viewer3D), new PropertyMetadata(true));
 
-    [System.ComponentModel.TypeConverter(typeof(PickerNameConverter))] public string DependsOn
+    [TypeConverter(typeof(PickerNameConverter))] public string DependsOn
     {
         get => (string)GetValue(DependsOnProperty);
         set => SetValue(DependsOnProperty, value);
     }
     public string View { get => (string)GetValue(ViewProperty); set => SetValue(ViewProperty, value); }
     public bool Toolbar { get => (bool)GetValue(ToolbarProperty); set => SetValue(ToolbarProperty, value); }
-    [System.ComponentModel.TypeConverter(typeof(GridNameConverter))] public string Highlight
+    [TypeConverter(typeof(GridNameConverter))] public string Highlight
     {
         get => (string)GetValue(HighlightProperty);
         set => SetValue(HighlightProperty, value);
@@ -236,7 +236,7 @@ public class Viewer3D : Microsoft.Web.WebView2.Wpf.WebView2
 /// HwndHost that reparents an existing native window under the pane and restyles it as a
 /// child: WS_CHILD in, WS_POPUP/WS_CAPTION/WS_THICKFRAME out.
 /// </summary>
-public class WindowHost : System.Windows.Interop.HwndHost
+public class WindowHost : HwndHost
 {
     const int GWL_STYLE = -16;
     const int WS_CHILD = 0x40000000;
@@ -252,9 +252,9 @@ public class WindowHost : System.Windows.Interop.HwndHost
     static extern IntPtr SetWindowLongPtr(IntPtr hwnd, int index, IntPtr value);
 
     readonly IntPtr _child;
-    readonly System.Action _afterEmbed;
+    readonly Action _afterEmbed;
 
-    public WindowHost(IntPtr child, System.Action afterEmbed) { _child = child; _afterEmbed = afterEmbed; }
+    public WindowHost(IntPtr child, Action afterEmbed) { _child = child; _afterEmbed = afterEmbed; }
 
     protected override System.Runtime.InteropServices.HandleRef BuildWindowCore(System.Runtime.InteropServices.HandleRef parent)
     {

@@ -5,7 +5,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Wpf = System.Windows.Controls;
 
 namespace RevitControls
 {
@@ -85,8 +84,7 @@ namespace RevitControls
         // An open ComboBox drops its list outside the tree — stay open while browsing it
         private bool Busy()
         {
-            RibbonSlideOut slideOut = SlideOut;
-            return slideOut != null && AnyOpenCombo(slideOut);
+            return SlideOut != null && AnyOpenCombo(SlideOut);
         }
 
         private static bool AnyOpenCombo(DependencyObject node)
